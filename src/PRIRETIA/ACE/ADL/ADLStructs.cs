@@ -6,6 +6,43 @@ namespace PRIRETIA.ACE.ADL
 	#region ADL 2 API related structures
 
 	/// <summary>
+	/// One adapter as the adapter library reports it. Strings are fixed ADL_MAX_PATH (256) char
+	/// fields marshalled inline, so the native layout must match field for field.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
+	internal struct ADLAdapterInfo
+	{
+		internal int AdapterIndex;
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+		internal string UDID;
+		internal int BusNumber;
+		internal int DriverNumber;
+		internal int FunctionNumber;
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+		internal string AdapterName;
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+		internal string DisplayName;
+		internal int Present;
+		internal int Exist;
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+		internal string DriverPath;
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+		internal string DriverPathExt;
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+		internal string PNPString;
+		internal int OSDisplayIndex;
+	} // ADLAdapterInfo
+
+	/// <summary>
+	/// Fixed block of 32 adapter infos, marshalled inline; ADL fills at most that many.
+	/// </summary>
+	internal struct ADLAdapterInfoArray
+	{
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst = 32)]
+		internal ADLAdapterInfo[] ADLAdapterInfo;
+	} // ADLAdapterInfoArray
+
+	/// <summary>
 	/// Fixed block of eight LED colours, marshalled inline; the array must hold exactly eight
 	/// entries when passed to native code.
 	/// </summary>

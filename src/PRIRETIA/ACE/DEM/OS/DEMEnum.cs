@@ -16,12 +16,12 @@ namespace PRIRETIA.ACE.DEM.OS
 		PRIRETIA_ROTATION = 7,
 		
 	}
-	internal enum BitConst
+	internal enum OSBinTypeCodeConst
 	{
 		/// <summary>
 		/// OTHERBIT is -1 so that 0 and 1 stay free for the two known widths.
 		/// </summary>
-		OTHERBIT = -1, BIT32 =0, BIT64 =1,
+		OTHERBIT = -1, OSBINTYPE_32BIT =0, OSBINTYPE_64BIT =1,
 	}
 
 	internal enum OrientationDataType

@@ -2,14 +2,14 @@ using PRIRETIA.ACE.DEM;
 
 namespace PRIRETIA.ACE.DEM.OS
 {
-    internal enum OSTypeCodeConst
+    public enum OSTypeCodeConst
     {
         /// <summary>
         /// Negative sentinel for any release outside the three numbered ones.
         /// </summary>
         OTHEROS = -1,
         W2K = 0,
-        XP = 1,
-        LH = 2
+        OSTYPE_XP = 1,
+        OSTYPE_LH = 2
     }
 }
