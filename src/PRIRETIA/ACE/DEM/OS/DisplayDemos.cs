@@ -39,7 +39,7 @@ namespace PRIRETIA.ACE.DEM.OS
         /// <summary>
         /// Constructor for the <code>OSInfo_0602</code>.
         /// </summary>
-        internal OSInfo_0602()
+        public OSInfo_0602()
         {
         }
 
@@ -472,8 +472,7 @@ namespace PRIRETIA.ACE.DEM.OS
                 OSInfo_0602 OSInfoObj = new OSInfo_0602();
 
 
-                // This branch's result is overwritten by the if/else below, so an invalid index or
-                // an older OS does not by itself return false.
+                // An invalid index or an OS below XP returns false without asking further.
                 if ((true == OSInfoObj.IsOSTypeBelowXP()) ||
                     (0 > demAdapterIndex || demAdapterIndex >= AdapterInformation.GetAdapterCount()))
                 { // The GDI mode switch is currently not supported OS type is less than Windows XP
@@ -482,7 +481,7 @@ namespace PRIRETIA.ACE.DEM.OS
 
                 // On Longhorn and later rotation is always reported as supported; earlier systems
                 // ask DemShare.
-                if (OSTypeCodeConst.OSTYPE_LH <= demShare.GetOSType())
+                else if (OSTypeCodeConst.OSTYPE_LH <= demShare.GetOSType())
                 {
                     result = true; /*Rotation support is exclusively present in LH onwards*/
                 }

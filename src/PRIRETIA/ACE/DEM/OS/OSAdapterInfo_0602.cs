@@ -1518,17 +1518,16 @@ namespace PRIRETIA.ACE.DEM.OS
                     User32API.DEVMODE deviceMode = new User32API.DEVMODE();
                     deviceMode.dmSize = (short)Marshal.SizeOf(deviceMode);
                     User32API.EnumDisplaySettings(DeviceName, User32API.ENUM_CURRENT_SETTINGS, ref deviceMode);
-                    // The width is taken from the last active display in the loop, not necessarily
-                    // the one with the largest X.
-                    iXResOfMaxPositionX = deviceMode.dmPelsWidth;
-                    if (deviceMode.dmPositionX > iMaxPositionX)
+                    // The width is taken from the rightmost active display; the primary at 0 counts.
+                    if (deviceMode.dmPositionX >= iMaxPositionX)
                     {
                         iMaxPositionX = deviceMode.dmPositionX;
+                        iXResOfMaxPositionX = deviceMode.dmPelsWidth;
                         positionY = deviceMode.dmPositionY;
                     }
                 }
             }
-            // Example: the rightmost display at X=1280 and a last width of 1024 give X=2304. With
+            // Example: the rightmost display at X=1280 with a width of 1024 gives X=2304. With
             // no active display the result is 0 and Y is left unchanged.
             positionX = iMaxPositionX + iXResOfMaxPositionX;
         }
