@@ -11,26 +11,24 @@ public abstract class Kernel32API
 		// This is a union of a DWORD and a nested
 		// struct containing
 		// WORD wProcessorArchitecture and WORD wReserved
-		internal int wProcessorArchitecture; 
+		internal ushort wProcessorArchitecture; 
 		/// <summary>
-		/// This pads out the union with wProcessorArchitecture. The native fields are two WORDs, so
-		/// the int-sized declarations here shift the layout of the fields that follow.
+		/// This pads out the union with wProcessorArchitecture; both are WORDs, as natively.
 		/// </summary>
-		internal int wReserved; 
+		internal ushort wReserved; 
 		// end union
 		internal int dwPageSize; 
 		internal IntPtr lpMinimumApplicationAddress; 
 		internal IntPtr lpMaximumApplicationAddress; 
 		/// <summary>
-		/// The native field is pointer-sized, so on 64-bit an int does not match it and shifts
-		/// every later field.
+		/// The native field is pointer-sized, so it is an IntPtr on 32-bit and 64-bit alike.
 		/// </summary>
-		internal int dwActiveProcessorMask; 
+		internal IntPtr dwActiveProcessorMask; 
 		internal int dwNumberOfProcessors; 
 		internal int dwProcessorType; 
 		internal int dwAllocationGranularity; 
-		internal int wProcessorLevel; 
-		internal int wProcessorRevision; 
+		internal ushort wProcessorLevel; 
+		internal ushort wProcessorRevision; 
 	} 
 	// wProcessorArchitecture constants 
 	internal const int PROCESSOR_ARCHITECTURE_INTEL     = 0; 

@@ -5,9 +5,13 @@
  * It plays one machine, kept in the plain text file named by DEM_MACHINE (format in README.md):
  * the file is read at each call and rewritten after each change.
  */
+#define _GNU_SOURCE
+#include <sched.h>
+#include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <unistd.h>
 
 #define MAX_DEVICES 16
 #define MAX_MODES 64
@@ -36,6 +40,8 @@
 #define SM_REMOTESESSION 0x1000
 #define PROCESSOR_ARCHITECTURE_INTEL 0
 #define PROCESSOR_ARCHITECTURE_AMD64 9
+#define PROCESSOR_INTEL_PENTIUM 586
+#define PROCESSOR_AMD_X8664 8664
 #define SERVICE_WIN32_OWN_PROCESS 0x10
 #define SERVICE_NO_CHANGE 0xffffffffu
 
@@ -71,6 +77,15 @@ typedef struct {
     char DriverPath[256], DriverPathExt[256], PNPString[256];
     int OSDisplayIndex;
 } ADLAdapterInfo;
+
+typedef struct {
+    unsigned short wProcessorArchitecture, wReserved;
+    unsigned int dwPageSize;
+    void *lpMinimumApplicationAddress, *lpMaximumApplicationAddress;
+    uintptr_t dwActiveProcessorMask;
+    unsigned int dwNumberOfProcessors, dwProcessorType, dwAllocationGranularity;
+    unsigned short wProcessorLevel, wProcessorRevision;
+} SYSTEM_INFO;
 
 typedef struct {
     unsigned int dwServiceType, dwStartType, dwErrorControl;
@@ -353,12 +368,22 @@ int GetSystemMetrics(int index)
     return index == SM_REMOTESESSION ? remote : 0;
 }
 
-/* Only the processor architecture, the first WORD of SYSTEM_INFO, is reported. */
-int GetNativeSystemInfo(unsigned short *info)
+/* The machine file's architecture; the page size and the processors this process may run on. */
+int GetNativeSystemInfo(SYSTEM_INFO *info)
 {
+    cpu_set_t set;
+    int i;
     load();
-    info[0] = arch64 ? PROCESSOR_ARCHITECTURE_AMD64 : PROCESSOR_ARCHITECTURE_INTEL;
-    info[1] = 0;
+    memset(info, 0, sizeof *info);
+    info->wProcessorArchitecture = arch64 ? PROCESSOR_ARCHITECTURE_AMD64 : PROCESSOR_ARCHITECTURE_INTEL;
+    info->dwProcessorType = arch64 ? PROCESSOR_AMD_X8664 : PROCESSOR_INTEL_PENTIUM;
+    info->dwPageSize = info->dwAllocationGranularity = sysconf(_SC_PAGESIZE);
+    if (sched_getaffinity(0, sizeof set, &set) == 0)
+        for (i = 0; i < (int)(8 * sizeof info->dwActiveProcessorMask) && i < CPU_SETSIZE; i++)
+            if (CPU_ISSET(i, &set)) {
+                info->dwActiveProcessorMask |= (uintptr_t)1 << i;
+                info->dwNumberOfProcessors++;
+            }
     return 1;
 }
 

@@ -44,6 +44,11 @@ namespace PRIRETIA.ACE.DEM.Tests
             Assert.Equal(1, osType);
             Assert.Equal(IntPtr.Size == 8 ? 1 : 0, appArchType);
             Assert.Equal(appArchType == 0, new OSInfo_0602().IsOS64AndACE32());
+            // The fields after the architecture keep the native layout.
+            Kernel32API.SYSTEM_INFO systemInfo = new Kernel32API.SYSTEM_INFO();
+            Kernel32API.GetNativeSystemInfo(ref systemInfo);
+            Assert.Equal(Environment.SystemPageSize, systemInfo.dwPageSize);
+            Assert.Equal(Environment.ProcessorCount, systemInfo.dwNumberOfProcessors);
             Machine.Load("arch 64", "arch 32");
             new DemShare().GetOsAndBinaryType(ref osType, ref appArchType);
             Assert.Equal(0, osType);
