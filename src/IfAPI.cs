@@ -25,6 +25,10 @@ public sealed class Gdi32API
        [MarshalAs(UnmanagedType.ByValTStr, SizeConst=128)]
        internal string   DeviceString;
        internal int   StateFlags;
+       [MarshalAs(UnmanagedType.ByValTStr, SizeConst=128)]
+       internal string   DeviceID;
+       [MarshalAs(UnmanagedType.ByValTStr, SizeConst=128)]
+       internal string   DeviceKey;
     }
 
     // Bits per pixel.
