@@ -107,6 +107,10 @@ namespace PRIRETIA.ACE.DEM.Tests
             Assert.Equal(1, adapters.GetPrimary());
             Assert.Equal(0, ModeOf(adapters, 1).XPos);
             Assert.Equal(-1280, ModeOf(adapters, 0).XPos);
+            // The current primary's display is not in the adapter list.
+            adapters = Machine.Load(@"0 \\.\DISPLAY1 ", @"0 \\.\DISPLAY9 ");
+            Assert.True(adapters.SetPrimary(1));
+            Assert.Equal(1, adapters.GetPrimary());
         }
 
         [Fact]

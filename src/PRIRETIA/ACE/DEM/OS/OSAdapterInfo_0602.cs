@@ -57,16 +57,16 @@ namespace PRIRETIA.ACE.DEM.OS
             // The counts are zeroed and the list is emptied before the ADL call. If the driver
             // query throws one of the swallowed exceptions, the object then reports zero adapters
             // instead of stale data.
-            this._AdapterCountPresent = 0;
-            this._OSAdapterInfoData = new List<OSAdapterInfoDataStruct>();
-            this._AdapterCountTotal =0;
-            
             try
             {
                 // Holding the lock for the whole refresh stops readers from seeing a list that is
                 // only partly built.
                 lock (LockDriverCall)
                 {
+                    this._AdapterCountPresent = 0;
+                    this._OSAdapterInfoData = new List<OSAdapterInfoDataStruct>();
+                    this._AdapterCountTotal =0;
+
                     // Only null, null-reference and out-of-range exceptions are swallowed here.
                     // Any other exception from the ADL refresh still reaches the caller.
                     this.RefreshAdapterInfoUsingADL(refreshADL);    
@@ -452,24 +452,26 @@ namespace PRIRETIA.ACE.DEM.OS
                     if ((demAdapterIndex >= 0) && (demAdapterIndex < this._AdapterCountTotal))
                     {
                         DispDeviceName = this._OSAdapterInfoData[demAdapterIndex].DispDeviceName;
-                        // If no primary is found this is -1, and the list lookup on the next line
-                        // throws. The catch below rethrows that as a plain Exception.
+                        // If no primary is found, or it is not in the list, this is -1 and the
+                        // old primary's name stays null.
                         OldPrimaryDemAdapterIndex = this.GetPrimary();
-                        OldPrimaryDispDeviceName = this._OSAdapterInfoData[OldPrimaryDemAdapterIndex].DispDeviceName;
+                        OldPrimaryDispDeviceName = (OldPrimaryDemAdapterIndex >= 0) ? this._OSAdapterInfoData[OldPrimaryDemAdapterIndex].DispDeviceName : null;
                         // Asking to make the current primary primary succeeds without changing
                         // anything.
                         if (demAdapterIndex != OldPrimaryDemAdapterIndex)
                         {
                             // An inactive adapter is attached to the desktop before it is
-                            // promoted. The result of the attach is overwritten by the result of
-                            // SetPrimaryDevice.
+                            // promoted.
                             if (this.GetActive(demAdapterIndex) == false)
                             {
                                 bool newlyActivate = false;
                                 ret = this.AttachDisplay(DispDeviceName, out newlyActivate);
                             }                            
-                            // The primary switch runs even when the attach above failed.
-                            ret = this.SetPrimaryDevice(DispDeviceName);
+                            else
+                                ret = true;
+                            // The primary switch runs only when the display is attached.
+                            if (ret)
+                                ret = this.SetPrimaryDevice(DispDeviceName);
                         }
                         else
                             ret = true;
@@ -628,11 +630,12 @@ namespace PRIRETIA.ACE.DEM.OS
                             DeviceIDPath = DeviceIDPath.Replace("\\Registry\\Machine\\", "");
                             String KeyName = "Acceleration.Level";
                             RegistryKey myKey = null;
-                            // Opened read-only, and the key is never explicitly closed.
+                            // Opened read-only, and closed once the value is read.
                             myKey = Registry.LocalMachine.OpenSubKey(DeviceIDPath);
                             if (myKey != null)
                             {
                                 object objLevel = myKey.GetValue(KeyName);
+                                myKey.Close();
                                 if (objLevel != null)
                                 {
                                     // The unboxing cast requires a REG_DWORD value. A value of any
@@ -1105,10 +1108,11 @@ namespace PRIRETIA.ACE.DEM.OS
                 while (iRetryTimes < 3)
                 {
                     DisplayModeInfoDataStruct oneDisplayMode = new DisplayModeInfoDataStruct();
-                    // XRes is always the larger side. The rotation is carried by Orientation
-                    // instead, so a portrait mode such as 768x1024 is sent as 1024x768 with
-                    // orientation 90 or 270.
-                    if (deviceMode.dmPelsWidth >= deviceMode.dmPelsHeight)
+                    // A turned mode's sizes are swapped back. The rotation is carried by
+                    // Orientation instead, so a portrait mode such as 768x1024 is sent as
+                    // 1024x768 with orientation 90 or 270.
+                    if ((deviceMode.dmDisplayOrientation != (int)User32API.DISPLAY_ORIENTATION.PORTRAIT) &&
+                        (deviceMode.dmDisplayOrientation != (int)User32API.DISPLAY_ORIENTATION.PORTRAIT_FLIPPED))
                     {
                         oneDisplayMode.XRes = deviceMode.dmPelsWidth;
                         oneDisplayMode.YRes = deviceMode.dmPelsHeight;                                                
@@ -1162,9 +1166,8 @@ namespace PRIRETIA.ACE.DEM.OS
                         {
                             // If it is failed to be attached, retry to swap the XRes and YRes
                             case 0:
-                                // The swap changes the source DEVMODE, but the next attempt still
-                                // puts the larger side in XRes. Only a square mode or the
-                                // orientation could make this attempt differ from the first.
+                                // The swap changes the source DEVMODE, so the next attempt sends
+                                // the sizes the other way round in the same orientation.
                                 iTmpModeX = deviceMode.dmPelsWidth;
                                 deviceMode.dmPelsWidth = deviceMode.dmPelsHeight;
                                 deviceMode.dmPelsHeight = iTmpModeX;
@@ -1316,11 +1319,13 @@ namespace PRIRETIA.ACE.DEM.OS
             // The new display goes to the right of the rightmost active display, so it does not
             // overlap the desktop.
             AdjusModePosition(ref ActiveDefaultModeInfo.XPos, ref ActiveDefaultModeInfo.YPos);
+            DefaultModeInfo.XPos = ActiveDefaultModeInfo.XPos;
+            DefaultModeInfo.YPos = ActiveDefaultModeInfo.YPos;
 
             int iReturnVal;
             DemShare tmpDEMShare = new DemShare();
-            // If no common mode and no usable mode was found, DefaultModeInfo is all zeros and the
-            // attach is attempted with it anyway.
+            // If no common mode and no usable mode was found, DefaultModeInfo has all sizes zero
+            // and the attach is attempted with it anyway.
             if (bFound)
                 iReturnVal = tmpDEMShare.OSChangeDisplaySetting(deviceName, ActiveDefaultModeInfo,
                                             3, false);
