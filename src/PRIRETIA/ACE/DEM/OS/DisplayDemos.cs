@@ -114,11 +114,11 @@ namespace PRIRETIA.ACE.DEM.OS
                 localKey = localKey.CreateSubKey(priretiaTechyStringReg);
 
                 localKey.SetValue("restricteduser", "0");
+                localKey.Close();
             }
             catch (Exception)
             {
-                // Any failure counts as restricted, not only access denied; the opened key handle
-                // is not disposed on either path.
+                // Any failure counts as restricted, not only access denied.
                 result = true;
             }
             return result;
@@ -167,7 +167,6 @@ namespace PRIRETIA.ACE.DEM.OS
                             // The struct is copied out before the buffer is freed, because the
                             // marshaled string fields point into that buffer.
                             Marshal.PtrToStructure(dataBuf, lpServiceConfigPtr);
-                            Marshal.FreeHGlobal(dataBuf);
 
                             // A start type outside these five leaves ServiceStartMode unchanged
                             // but still reports success.
@@ -191,6 +190,7 @@ namespace PRIRETIA.ACE.DEM.OS
                             }
                             result = (int)OSInfoTypeCodeConst.OSINFO_SUCCESS;
                         }
+                        Marshal.FreeHGlobal(dataBuf);
 
                         //Release the Service and Service Control Manager handles.
                         AdvApi32.CloseServiceHandle(hService);
@@ -271,8 +271,6 @@ namespace PRIRETIA.ACE.DEM.OS
                             AdvApi32.QUERY_SERVICE_CONFIG lpServiceConfigPtr = new AdvApi32.QUERY_SERVICE_CONFIG();
                             Marshal.PtrToStructure(dataBuf, lpServiceConfigPtr);
 
-                            Marshal.FreeHGlobal(dataBuf);
-
                             // Change the driver mode, only if required
                             if (lpServiceConfigPtr.dwStartType == (uint)serviceStartMode)
                             {
@@ -290,6 +288,7 @@ namespace PRIRETIA.ACE.DEM.OS
                                 }
                             }
                         }
+                        Marshal.FreeHGlobal(dataBuf);
 
                         // Release the Service and Service Control Manager handles.
                         AdvApi32.CloseServiceHandle(hService);
